@@ -1,3 +1,4 @@
+using Smart_Control.NET_wrapper;
 using Smart_Control.NET_wrapper.system;
 using System;
 using System.IO;
