@@ -29,7 +29,7 @@ public class SmartControl
     */
     public SmartControl()
     {
-        _net = new Network();
+        _net = new Network("127.0.0.1");
     }
 
     /*!
@@ -105,10 +105,10 @@ public class SmartControl
         if (IsConnected())
         {
             Lock();
+            _net.Disconnect();
             error = _net.ReceiveInteger();
             if (error != 0)
                 err = GetError(error, false);
-            _net.Disconnect();
             Unlock();
         }
         else
@@ -1310,6 +1310,8 @@ public class SmartControl
                 _net.SendCode(Codes.SC_DETECT_FOD);
 
                 _net.SendText(name);
+
+                UploadImage(bmp);
 
                 error = _net.ReceiveInteger();
                 

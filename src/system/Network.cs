@@ -49,6 +49,7 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
         {
             _socket = null;
             _try_connecting = true;
+            uint tries = 0;
             do
             {
                 foreach (var address in _hostEntry.AddressList) //Pour chaque adresses IP contenue dans l'entrée DNS...
@@ -70,9 +71,9 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
                         break;
                     }
                 }
-            } while (_try_connecting && _socket == null);
+            } while (_try_connecting && _socket == null && ++tries < Config.MAX_SEND_TRY);
 
-            return _try_connecting;
+            return _socket != null;
         }
 
         public void Disconnect() //Déconnexion du serveur.
