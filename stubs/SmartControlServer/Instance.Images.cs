@@ -113,13 +113,18 @@ namespace SmartControlServer
             return bytes;
         }
 
+        int GapReferenceError()
+        {
+            return _gapReference == null ? Fail(Failure.NoGapReference, "No gap reference") : 0;
+        }
+
         // Per image, the columns whose mean grey is below half the reference's mean grey, in mm under a metrology
         string MeasureGap(Wire wire)
         {
             Bitmap[] images = ReadFour(wire);
             float[] gaps = new float[images.Length];
             Bitmap marked = new Bitmap(images[0]);
-            int error = _gapReference == null ? Fail(Failure.NoGapReference, "No gap reference") : 0;
+            int error = GapReferenceError();
             if (error == 0)
             {
                 float scale;
@@ -166,7 +171,7 @@ namespace SmartControlServer
         {
             Bitmap[] images = ReadFour(wire);
             float[] withReference = new float[images.Length], withoutReference = new float[images.Length];
-            int error = _gapReference == null ? Fail(Failure.NoGapReference, "No gap reference") : 0;
+            int error = GapReferenceError();
             if (error == 0)
                 for (int i = 0; i < images.Length; i++)
                 {

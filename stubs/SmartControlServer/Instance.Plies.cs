@@ -98,6 +98,13 @@ namespace SmartControlServer
             return plies.Count.ToString();
         }
 
+        static RectangleF Bounds(IEnumerable<Ply> plies)
+        {
+            PointF[] points = plies.SelectMany(ply => ply.Outline).ToArray();
+            float left = points.Min(p => p.X), top = points.Min(p => p.Y);
+            return new RectangleF(left, top, points.Max(p => p.X) - left, points.Max(p => p.Y) - top);
+        }
+
         // The outlines of a DXF layer's plies, one px per DXF unit, black on white
         string DxfImage(Wire wire)
         {
@@ -110,14 +117,13 @@ namespace SmartControlServer
                 wire.WriteInt(Fail(Failure.UnknownLayer, "No DXF layer " + name));
             else
             {
-                PointF[] points = plies.SelectMany(ply => ply.Outline).ToArray();
-                float left = points.Min(p => p.X), top = points.Min(p => p.Y);
-                image = new Bitmap((int)(points.Max(p => p.X) - left) + 1, (int)(points.Max(p => p.Y) - top) + 1);
+                RectangleF bounds = Bounds(plies);
+                image = new Bitmap((int)bounds.Width + 1, (int)bounds.Height + 1);
                 using (Graphics g = Graphics.FromImage(image))
                 {
                     g.Clear(Color.White);
                     foreach (Ply ply in plies)
-                        g.DrawPolygon(Pens.Black, ply.Outline.Select(p => new PointF(p.X - left, p.Y - top)).ToArray());
+                        g.DrawPolygon(Pens.Black, ply.Outline.Select(p => new PointF(p.X - bounds.Left, p.Y - bounds.Top)).ToArray());
                 }
                 wire.WriteInt(0);
             }
@@ -136,17 +142,16 @@ namespace SmartControlServer
             wire.WriteInt(layers.Length);
             foreach (var layer in layers)
             {
-                PointF[] points = layer.SelectMany(ply => ply.Outline).ToArray();
-                float left = points.Min(p => p.X), top = points.Min(p => p.Y);
-                int columns = Math.Max(1, (int)Math.Ceiling((points.Max(p => p.X) - left) / width));
-                int rows = Math.Max(1, (int)Math.Ceiling((points.Max(p => p.Y) - top) / height));
+                RectangleF bounds = Bounds(layer);
+                int columns = Math.Max(1, (int)Math.Ceiling(bounds.Width / width));
+                int rows = Math.Max(1, (int)Math.Ceiling(bounds.Height / height));
                 wire.ReadCode();
                 wire.WriteInt(columns * rows);
                 for (int row = 0; row < rows; row++)
                     for (int column = 0; column < columns; column++)
                     {
-                        wire.WriteFloat(left + (column + 0.5f) * width);
-                        wire.WriteFloat(top + (row + 0.5f) * height);
+                        wire.WriteFloat(bounds.Left + (column + 0.5f) * width);
+                        wire.WriteFloat(bounds.Top + (row + 0.5f) * height);
                     }
                 wire.WriteString(layer.Key);
             }
@@ -154,13 +159,14 @@ namespace SmartControlServer
             return width + " " + height;
         }
 
-        // Each 4-connected region of 100 dark px or more is a ply, in mm, outlined in red on the image
-        List<Ply> Detect(Bitmap image, float scale, out Bitmap outlined)
+        // Each 4-connected region of 100 dark px or more is a ply, in mm, of the last detection and the current
+        // layer; answers the image with the regions outlined in red
+        Bitmap Detect(Bitmap image, float scale)
         {
             byte[,] grey = Pictures.Grey(image);
             bool[,] seen = new bool[grey.GetLength(0), grey.GetLength(1)];
             List<Ply> plies = new List<Ply>();
-            outlined = new Bitmap(image);
+            Bitmap outlined = new Bitmap(image);
             using (Graphics g = Graphics.FromImage(outlined))
                 foreach (Point start in Pictures.Dark(grey))
                 {
@@ -185,7 +191,7 @@ namespace SmartControlServer
                 }
             _detected = plies;
             _layers.Last().AddRange(plies);
-            return plies;
+            return outlined;
         }
 
         string OneShotDetection(Wire wire)
@@ -197,9 +203,7 @@ namespace SmartControlServer
                 return "without metrology";
             }
             wire.WriteCode(Codes.SC_UPLOAD);
-            Bitmap outlined;
-            Detect(wire.ReadImage(), scale, out outlined);
-            wire.WriteImage(outlined);
+            wire.WriteImage(Detect(wire.ReadImage(), scale));
             return WritePlies(wire, _detected);
         }
 
@@ -238,8 +242,9 @@ namespace SmartControlServer
                 wire.WriteInt(_dxf.Count);
                 foreach (Ply ply in _dxf)
                 {
-                    Ply match = layer.OrderBy(d => Math.Sqrt(Math.Pow(d.X - ply.X, 2) + Math.Pow(d.Y - ply.Y, 2))).FirstOrDefault() ?? new Ply();
-                    float distance = match.Name == null ? 0 : (float)Math.Sqrt(Math.Pow(match.X - ply.X, 2) + Math.Pow(match.Y - ply.Y, 2));
+                    Func<Ply, float> distanceTo = d => (float)Math.Sqrt(Math.Pow(d.X - ply.X, 2) + Math.Pow(d.Y - ply.Y, 2));
+                    Ply match = layer.OrderBy(distanceTo).FirstOrDefault() ?? new Ply();
+                    float distance = match.Name == null ? 0 : distanceTo(match);
                     wire.WriteFloat(ply.Angle);
                     WriteArray(wire, new float[,,] { { { match.Angle } } });
                     WriteArray(wire, new float[1, 1, 1]);
@@ -298,7 +303,7 @@ namespace SmartControlServer
             int error = _acquiring ? 0 : NoAcquisition();
             float scale;
             if (_acquiring && Scale(out scale))
-                Detect(stitched, scale, out _);
+                Detect(stitched, scale);
             _acquiring = false;
             _frames.Clear();
             wire.WriteInt(error);

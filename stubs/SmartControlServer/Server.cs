@@ -85,9 +85,10 @@ namespace SmartControlServer
                     byte code = wire.ReadCode();
                     WaitForOlderConnections(self);
                     _instance.Serve(code, wire);
-                    if (code == Codes.SC_DISCONNECT_RM_INSTANCE || code == Codes.SC_QUIT || code == Codes.SC_KILL)
+                    bool removes = code == Codes.SC_DISCONNECT_RM_INSTANCE || code == Codes.SC_QUIT || code == Codes.SC_KILL;
+                    if (removes)
                         _instance = new Instance(_cameras);
-                    if (code == Codes.SC_DISCONNECT || code == Codes.SC_DISCONNECT_RM_INSTANCE || code == Codes.SC_QUIT || code == Codes.SC_KILL)
+                    if (removes || code == Codes.SC_DISCONNECT)
                         break;
                     self.QuietSince = Environment.TickCount;
                     self.Busy = false;
