@@ -22,6 +22,8 @@ public class SmartControl
 
     public bool _locked;
 
+    private readonly object _lock_sync = new object();
+
     public int error;
 
     /*!
@@ -44,13 +46,21 @@ public class SmartControl
 
     private void Lock()
     {
-        while(_locked);
-        _locked = true;
+        lock (_lock_sync)
+        {
+            while(_locked)
+                Monitor.Wait(_lock_sync);
+            _locked = true;
+        }
     }
 
     private void Unlock()
     {
-        _locked = false;
+        lock (_lock_sync)
+        {
+            _locked = false;
+            Monitor.PulseAll(_lock_sync);
+        }
     }
 
     /*!
@@ -148,7 +158,7 @@ public class SmartControl
     public void Reset()
     {
         Lock();
-        _net.DisconnectAndRemoveInstance();
+        _net.Disconnect();
         _net.Connect();
         Unlock();
     }
@@ -200,7 +210,7 @@ public class SmartControl
         else
             err.GetConnectionError();
 
-        return new Tuple<Error, float>(err, stopwatch.Elapsed.Milliseconds);
+        return new Tuple<Error, float>(err, (float)stopwatch.Elapsed.TotalMilliseconds);
     }
 
     /*!
@@ -499,10 +509,12 @@ public class SmartControl
         Error err = new Error();
         if (IsConnected())
         {
+            Lock();
             _net.SendCode(Codes.SC_RESET_DXF_MANAGER);
             error = _net.ReceiveInteger();
             if (error != 0)
                 err = GetError(error, false);
+            Unlock();
         }
         else
             err.GetConnectionError();
@@ -675,7 +687,7 @@ public class SmartControl
 
             ms.Dispose();
 
-            UploadImage(ms.GetBuffer());
+            err = UploadImage(ms.GetBuffer());
         }
         else
             err.GetConnectionError();
@@ -1024,6 +1036,7 @@ public class SmartControl
             if(ret == Codes.SC_ERROR)
             {
                 MessageBox.Show("You should calibrate before using OneShotDetectionPly.");
+                err = new Error(err.datetime, "ERROR", "You should calibrate before using OneShotDetectionPly.");
             } 
             else if(ret == Codes.SC_UPLOAD)
             {
@@ -1530,6 +1543,7 @@ public class SmartControl
     public Image SendImageToGapServer(Image im1, Image im2)
     {
         Image result;
+        File.Delete("out.png");
         using (TcpClient client = new TcpClient("localhost", 12345))
         {
             using ( MemoryStream m = new MemoryStream() )
@@ -1551,7 +1565,8 @@ public class SmartControl
             }
         }
 
-        Thread.Sleep(200);
+        for (int waited = 0; !File.Exists("out.png") && waited < 10000; waited += 200)
+            Thread.Sleep(200);
 
         using (Bitmap inter = new Bitmap("out.png"))
         {
@@ -1583,6 +1598,7 @@ public class SmartControl
     public Image SendImageToEdgesServer(Image im, Image im_ref, Image im_back)
     {
         Image result;
+        File.Delete("out.png");
         using (TcpClient client = new TcpClient("localhost", 12346))
         {
             using (MemoryStream m = new MemoryStream())
@@ -1614,7 +1630,8 @@ public class SmartControl
             }
         }
 
-        Thread.Sleep(1000);
+        for (int waited = 0; !File.Exists("out.png") && waited < 10000; waited += 200)
+            Thread.Sleep(200);
 
         using (Bitmap inter = new Bitmap("out.png"))
         {
@@ -1653,10 +1670,12 @@ public class SmartControl
 
             _net.SendText(path);
 
-            error = _net.ReceiveInteger();
+            int stitch_error = _net.ReceiveInteger();
 
             layers = GetReport(true).Item2;
             im = _net.ReceiveImage();
+            if (stitch_error != 0)
+                error = stitch_error;
             if (error != 0)
                     err = GetError(error, false);
 
@@ -1906,11 +1925,14 @@ public class SmartControl
 
             _net.SendCode(Codes.SC_STOP_CAMERA_ACQUISITION);
 
-            error = _net.ReceiveInteger();
+            int stop_error = _net.ReceiveInteger();
 
             layers = GetReport(true).Item2;
 
             im = _net.ReceiveImage();
+
+            if (stop_error != 0)
+                error = stop_error;
 
             if (error != 0)
                     err = GetError(error, false);

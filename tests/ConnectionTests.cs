@@ -21,7 +21,7 @@ public class ConnectionTests : StandInTest
     }
 
     [Fact]
-    public void DisconnectKeepsTheInstance()
+    public void DisconnectAndResetKeepTheInstance()
     {
         sc.Ping();
 
@@ -29,21 +29,18 @@ public class ConnectionTests : StandInTest
         Assert.False(sc.IsConnected());
         Assert.True(sc.Connect());
 
-        Assert.StartsWith("SC_PING" + Environment.NewLine + "SC_DISCONNECT", Output());
+        sc.Reset();
+        Assert.True(sc.IsConnected());
+        Assert.StartsWith("SC_PING" + Environment.NewLine + "SC_DISCONNECT" + Environment.NewLine + "SC_DISCONNECT", Output());
     }
 
     [Fact]
-    public void RemovingTheInstanceOrResettingGivesAFreshOne()
+    public void RemovingTheInstanceGivesAFreshOne()
     {
         sc.Ping();
         Assert.Equal("", sc.DisconnectAndRemoveInstance().type);
         Assert.False(sc.IsConnected());
         Assert.True(sc.Connect());
-        Assert.DoesNotContain("SC_PING", Output());
-
-        sc.Ping();
-        sc.Reset();
-        Assert.True(sc.IsConnected());
         Assert.DoesNotContain("SC_PING", Output());
     }
 
@@ -52,6 +49,8 @@ public class ConnectionTests : StandInTest
     {
         sc.Ping();
         sc.Close();
+        sc.Ping(); // the connection is lost while waiting for the answer
+        Assert.False(sc.IsConnected());
         Assert.True(sc.Connect());
         Assert.DoesNotContain("SC_PING", Output());
 

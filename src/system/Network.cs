@@ -171,7 +171,8 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
             byte[] temp = new byte[1];
 
             while (temp[0] != code)
-                Receive(temp);
+                if (!Receive(temp))
+                    break;
         }
 
         // Receives a buffer from the remote server
@@ -189,7 +190,7 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
                 {
                     int rec = _socket.Receive(tempdata, bytesread, left, SocketFlags.None); //On réceptionne les données du serveur (un entier).
                     if (rec == 0) //Déconnexion du serveur.
-                        break;
+                        throw new SocketException((int)SocketError.ConnectionReset);
                     bytesread += rec; //On incrément le nombre de données reçues.
                     left -= rec;
                 }
@@ -209,7 +210,10 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
                     if (resending_counter < 3)
                         return this.Receive(data, resending_counter + 1);
                     else
+                    {
                         this.Disconnect();
+                        return false;
+                    }
                 }
 
                 SendCode(Codes.SC_RECEIVED); //CODE SC_RECEIVED.
@@ -338,7 +342,11 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
         public Image ReceiveImage() //Réception de l'image depuis le serveur.
         {
             MemoryStream mem = new MemoryStream(ReceiveData()); //La classe MemoryStream permet de disposer d'un objet Stream contenant une mémoire tempon. L'objet Bitmap va utiliser ce tempon pour stocker l'image.
-            Image myImage = Image.FromStream(mem); //Cette méthode statique de Bitmap va se charger de convertir un objet "Stream" vers l'objet Bitmap.
+            Image myImage;
+            using (Image inter = Image.FromStream(mem)) //Cette méthode statique de Bitmap va se charger de convertir un objet "Stream" vers l'objet Bitmap.
+            {
+                myImage = new Bitmap(inter); //Copie qui ne dépend plus du flux.
+            }
             mem.Dispose();
             return myImage;
         }

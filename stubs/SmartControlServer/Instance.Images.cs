@@ -227,7 +227,7 @@ namespace SmartControlServer
                         images.Add(new Bitmap(image));
             int error = images.Count == 0 ? Fail(Failure.NoFolderImages, "No image in the folder " + path) : 0;
             wire.WriteInt(error);
-            WriteReport(wire, error);
+            WriteReport(wire);
             wire.WriteImage(Pictures.SideBySide(images));
             return path;
         }

@@ -231,8 +231,9 @@ namespace SmartControlServer
             wire.WriteData(bytes);
         }
 
-        // A layer per layer: the DXF plies, each matched with the nearest ply detected in that layer
-        string WriteReport(Wire wire, int error)
+        // A layer per layer: the DXF plies, each matched with the nearest ply detected in that layer; the report itself
+        // ends with the error 0
+        string WriteReport(Wire wire)
         {
             wire.ReadCode();
             wire.WriteInt(_layers.Count);
@@ -264,7 +265,7 @@ namespace SmartControlServer
                     wire.WriteFloat(0);
                 }
             }
-            wire.WriteInt(error);
+            wire.WriteInt(0);
             return _layers.Count.ToString();
         }
 
@@ -307,7 +308,7 @@ namespace SmartControlServer
             _acquiring = false;
             _frames.Clear();
             wire.WriteInt(error);
-            WriteReport(wire, error);
+            WriteReport(wire);
             wire.WriteImage(stitched);
             return null;
         }

@@ -69,7 +69,7 @@ namespace SmartControlServer
                 { Codes.SC_GET_SHOOTING_POSITIONS, ShootingPositions },
                 { Codes.SC_ONE_SHOT_PLIES_DETECTION, OneShotDetection },
                 { Codes.SC_DOWNLOAD_PLY_DETECTION_IMAGE, wire => null },
-                { Codes.SC_GET_REPORT, wire => WriteReport(wire, 0) },
+                { Codes.SC_GET_REPORT, wire => WriteReport(wire) },
                 { Codes.SC_LOAD_CAMERAS, LoadCameras },
                 { Codes.SC_GET_NUMBER_CAMERAS, GetNumberOfCameras },
                 { Codes.SC_CHANGE_CAMERA, ChangeCamera },
