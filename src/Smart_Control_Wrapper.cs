@@ -1670,12 +1670,10 @@ public class SmartControl
 
             _net.SendText(path);
 
-            int stitch_error = _net.ReceiveInteger();
+            error = _net.ReceiveInteger();
 
             layers = GetReport(true).Item2;
             im = _net.ReceiveImage();
-            if (stitch_error != 0)
-                error = stitch_error;
             if (error != 0)
                     err = GetError(error, false);
 
@@ -1893,7 +1891,9 @@ public class SmartControl
                      layers[i].plies[j].stat.standard_deviation = _net.ReceiveFloat();
                 }
             }
-            error = _net.ReceiveInteger();
+            int report_error = _net.ReceiveInteger();
+            if (error == 0) // error holds the code of the acquisition or stitch that sent this report
+                error = report_error;
         }
         return new Tuple<Error, Layer[]>(err, layers);
     }
@@ -1925,14 +1925,11 @@ public class SmartControl
 
             _net.SendCode(Codes.SC_STOP_CAMERA_ACQUISITION);
 
-            int stop_error = _net.ReceiveInteger();
+            error = _net.ReceiveInteger();
 
             layers = GetReport(true).Item2;
 
             im = _net.ReceiveImage();
-
-            if (stop_error != 0)
-                error = stop_error;
 
             if (error != 0)
                     err = GetError(error, false);
