@@ -317,7 +317,7 @@ public class SmartControl
     */
     public Tuple<Error, Image> Calibrate(int configuration_id, Bitmap bmp,float real_ROI_lenght, float real_ROI_width)
     {
-        Image number;
+        Image image;
         Error err = new Error();
         if (IsConnected())
         {
@@ -328,18 +328,18 @@ public class SmartControl
             _net.Send(BitConverter.GetBytes(real_ROI_lenght),true);
             _net.Send(BitConverter.GetBytes(real_ROI_width),true);
             error = _net.ReceiveInteger();
-            number = _net.ReceiveImage();
+            image = _net.ReceiveImage();
             if (error != 0)
                 err = GetError(error, false);
             Unlock();
         }
         else
         {
-            number = new Bitmap(1, 1);
+            image = new Bitmap(1, 1);
             err.GetConnectionError();
         }
 
-        return new Tuple<Error, Image>(err, number);
+        return new Tuple<Error, Image>(err, image);
     }
 
     /*!
@@ -1198,13 +1198,13 @@ public class SmartControl
             {
                 _net.SendCode(Codes.SC_SIZE_REQUEST);
                 int size = _net.ReceiveInteger();
-                Position[] cur_poss = new Position[size];
+                Position[] layer_positions = new Position[size];
                 for (int j = 0; j < size; j++)
                 {
-                    cur_poss[j].x = _net.ReceiveFloat();
-                    cur_poss[j].y = _net.ReceiveFloat();
+                    layer_positions[j].x = _net.ReceiveFloat();
+                    layer_positions[j].y = _net.ReceiveFloat();
                 }
-                positions[_net.ReceiveString()] = cur_poss;
+                positions[_net.ReceiveString()] = layer_positions;
             }
             error = _net.ReceiveInteger();
             if (error != 0)
