@@ -326,7 +326,7 @@ namespace Smart_Control.NET_wrapper.system //Attention, le namespace doit être 
 
             if (heightIncluded == 0)
             {
-                float[] tmp = data.Select(b => (float)Convert.ToDouble(b)).ToArray();
+                float[] tmp = data.Select(b => (float)b).ToArray();
 
                 tmp = tmp.Where((x, i) => i % 4 == 0).ToArray();
 
